@@ -60,9 +60,9 @@ namespace newjs
         {
             // The settings folder sits beside the executable, so every working directory shares
             // one editor.txt and help.txt.
-            var data = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\newjs-files";
-            var textEditor = data + @"\editor.txt";
-            var help = data + @"\help.txt";
+            var data = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"/newjs-files";
+            var textEditor = data + @"/editor.txt";
+            var help = data + @"/help.txt";
             if (!Directory.Exists(data)) {
                 Directory.CreateDirectory(data);
             }
@@ -149,12 +149,12 @@ namespace newjs
 
                 // Creating
                 Directory.CreateDirectory(title);
-                using (FileStream fs = File.Create($"{title}\\index.html")) {
+                using (FileStream fs = File.Create($"{title}/index.html")) {
                     byte[] html = new UTF8Encoding(true).GetBytes(HTMLcontent(title, language, spaces, includeCss, includeJs));
                     fs.Write(html, 0, html.Length);
                 }
                 if (includeCss) {
-                    using (FileStream fs = File.Create($"{title}\\style.css")) {
+                    using (FileStream fs = File.Create($"{title}/style.css")) {
                         // With "-nocsscontent" the stylesheet is still created, just left empty.
                         if (includeCssContent) {
                             byte[] css = new UTF8Encoding(true).GetBytes(CSScontent(spaces));
@@ -163,7 +163,7 @@ namespace newjs
                     }
                 }
                 if (includeJs) {
-                    var whatever = File.Create($"{title}\\script.js");
+                    var whatever = File.Create($"{title}/script.js");
                 }
                 Console.WriteLine($"Created {title}, containing index.html{(includeCss ? ", style.css" : "")}{(includeJs ? ", script.js" : "")}");
                 
