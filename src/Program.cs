@@ -15,7 +15,7 @@ namespace newjs
         /// created.
         /// </summary>
         static bool IsLegalFileName(string path) {
-            string name = System.IO.Path.GetFileName(path);
+            string name = path;
             char[] illegals = "<>:\"/\\|?*".ToCharArray();
             for (int i = 0; i < illegals.Length; i++) {
                 if (name.Contains(illegals[i])) return false;
@@ -30,7 +30,7 @@ namespace newjs
             // Only leading and trailing spaces are removed; inner spaces stay, so "  My app "
             // becomes "My app".
             if (path[0]==' '||path[path.Length-1]==' ') {
-                for (int i = 0; i < p.Length; i++) {
+                for (int i = 0; i < path.Length; i++) {
                     if (path[i]==' ') {
                         p=p.Remove(0, 1);
                     } else {
@@ -176,7 +176,7 @@ namespace newjs
                         // folder and then the page, each quoted so names with spaces stay as one
                         // argument. Any failure to start the process lands in the catch below.
                         Process.Start(txtEditor, txtEditor.ToLower() == "notepad" ? title + "/index.html" : "\"" + title + "\" \"" + title + "/index.html\"");
-                        Console.WriteLine($"Opening './{(txtEditor == "notepad" ? $"{title}/index.html" : title)}' in '{txtEditor}'");
+                        Console.WriteLine($"Opening './{(txtEditor.ToLower() == "notepad" ? $"{title}/index.html" : title)}' in '{txtEditor}'");
                     }
                     catch
                     {

@@ -109,5 +109,14 @@ namespace newjs.Tests
             Assert.Equal(new[] { Path.Combine(work, "Taken") }, Directory.GetFileSystemEntries(work));
             Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(work, "Taken")));
         }
+
+        [Fact]
+        public void NameIsTrimmedAndMayHoldNoSeparator()
+        {
+            Assert.Contains("Project name is unavailable", Run("q/r"));
+            Assert.Empty(Directory.GetFileSystemEntries(work));
+            Run("      x ", "-noopen");
+            Assert.Equal(new[] { Path.Combine(work, "x") }, Directory.GetFileSystemEntries(work));
+        }
     }
 }
