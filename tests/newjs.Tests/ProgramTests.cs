@@ -16,21 +16,28 @@ namespace newjs.Tests
             Directory.Delete(work, true);
         }
 
+        static string FindStubs()
+        {
+            var folder = AppContext.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(folder, "stubs")))
+            {
+                folder = Path.GetDirectoryName(folder.TrimEnd('/'));
+            }
+            return Path.Combine(folder, "stubs");
+        }
+
+        static readonly string Stubs = FindStubs();
+
         // Runs "dotnet newjs.dll" in the test's own working directory, with stubs/ first on PATH.
         string Run(params string[] args)
         {
-            var stubs = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(stubs, "stubs")))
-            {
-                stubs = Path.GetDirectoryName(stubs.TrimEnd('/'));
-            }
             var start = new ProcessStartInfo("dotnet") { WorkingDirectory = work, RedirectStandardOutput = true };
             start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "newjs.dll"));
             foreach (var arg in args)
             {
                 start.ArgumentList.Add(arg);
             }
-            start.Environment["PATH"] = $"{Path.Combine(stubs, "stubs")}{Path.PathSeparator}{Environment.GetEnvironmentVariable("PATH")}";
+            start.Environment["PATH"] = $"{Stubs}{Path.PathSeparator}{Environment.GetEnvironmentVariable("PATH")}";
             using (var process = Process.Start(start))
             {
                 var output = process.StandardOutput.ReadToEnd();
