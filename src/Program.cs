@@ -12,7 +12,7 @@ namespace newjs
         /// <summary>
         /// Rejects a name containing a character Windows forbids in file names, or one that already
         /// exists as a file or folder in the current directory, where the project folder will be
-        /// created.
+        /// created. An empty name is rejected too.
         /// </summary>
         static bool IsLegalFileName(string path) {
             string name = path;
@@ -20,16 +20,16 @@ namespace newjs
             for (int i = 0; i < illegals.Length; i++) {
                 if (name.Contains(illegals[i])) return false;
             }
-            if (Directory.Exists(name)||File.Exists(name)) return false;
+            if (name.Length == 0||Directory.Exists(name)||File.Exists(name)) return false;
             return true;
         }
 
         static string RemoveSpacesStartEnd(string path) {
             var p = path;
-            // Expects a non-empty string, since the first and last characters are read directly.
+            // An empty string is returned as it is, since it has no first or last character to read.
             // Only leading and trailing spaces are removed; inner spaces stay, so "  My app "
             // becomes "My app".
-            if (path[0]==' '||path[path.Length-1]==' ') {
+            if (path.Length > 0 && (path[0]==' '||path[path.Length-1]==' ')) {
                 for (int i = 0; i < path.Length; i++) {
                     if (path[i]==' ') {
                         p=p.Remove(0, 1);
