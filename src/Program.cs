@@ -108,7 +108,7 @@ namespace newjs
                 bool includeCssContent = true;
                 bool includeJs = true;
                 // True means the project is opened in the editor; "-noopen" clears it.
-                bool noOpen = true;
+                bool openInEditor = true;
                 if (args.Length>=2)
                 {
                     for (int i = 1; i < args.Length; i++)
@@ -139,9 +139,9 @@ namespace newjs
                         {
                             includeJs = false;
                         }
-                        else if (args[i].ToLower() == "-noopen" & noOpen)
+                        else if (args[i].ToLower() == "-noopen" & openInEditor)
                         {
-                            noOpen = false;
+                            openInEditor = false;
                         }
                         else {}
                     }
@@ -168,7 +168,7 @@ namespace newjs
                 Console.WriteLine($"Created {title}, containing index.html{(includeCss ? ", style.css" : "")}{(includeJs ? ", script.js" : "")}");
                 
                 // Opening
-                if (noOpen) {
+                if (openInEditor) {
                     var txtEditor = File.ReadAllText(textEditor);
                     try
                     {
