@@ -61,28 +61,28 @@ namespace newjs
             // The settings folder sits beside the executable, so every working directory shares
             // one editor.txt and help.txt.
             var data = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"/newjs-files";
-            var textEditor = data + @"/editor.txt";
+            var editorFile = data + @"/editor.txt";
             var help = data + @"/help.txt";
             if (!Directory.Exists(data)) {
                 Directory.CreateDirectory(data);
             }
-            if (!File.Exists(textEditor))
+            if (!File.Exists(editorFile))
             {
-                using (FileStream fs = File.Create(textEditor))
+                using (FileStream fs = File.Create(editorFile))
                 {
                     // GetBytes writes no byte order mark even with the BOM flag set, so editor.txt
                     // holds just the plain editor name.
-                    byte[] title = new UTF8Encoding(true).GetBytes("notepad");
-                    fs.Write(title, 0, title.Length);
-                    Console.WriteLine($"Created '{textEditor}'\nThe default text editor is 'notepad', but can be changed in the file\n");
+                    byte[] bytes = new UTF8Encoding(true).GetBytes("notepad");
+                    fs.Write(bytes, 0, bytes.Length);
+                    Console.WriteLine($"Created '{editorFile}'\nThe default text editor is 'notepad', but can be changed in the file\n");
                 }
             }
             if (!File.Exists(help))
             {
                 using (FileStream fs = File.Create(help))
                 {
-                    byte[] title = new UTF8Encoding(true).GetBytes("newjs    \n\nEasily create a new js project (website?) from the console. First add 'newjs' to the path, and then use from anywhere.    \n\nFirst argument should be your project name. Example: 'newjs \"My web app\"'. There are other optional arguments like:     \n- '-l<HTMLlanguage>'. Replace '<HTMLlanguage>' with two letters like 'fr' for french. Default is 'en' for english    \n- '\"-s<spaces>\"'. Replace '<spaces>' with the amount of spaces you want indented in files. Example: '\"-s    \"' for four spaces.    \n- '-nocss' to not make a css file.    \n- '-nocsscontent' to exclude a simple css template.    \n- '-nojs' to not make a js file.    \n- '-noopen' to not open project in editor.    \n\nExample with all arguments: 'newjs cool-project -lfr \"-s    \" -nocss -nocsscontent -nojs -noopen'");
-                    fs.Write(title, 0, title.Length);
+                    byte[] bytes = new UTF8Encoding(true).GetBytes("newjs    \n\nEasily create a new js project (website?) from the console. First add 'newjs' to the path, and then use from anywhere.    \n\nFirst argument should be your project name. Example: 'newjs \"My web app\"'. There are other optional arguments like:     \n- '-l<HTMLlanguage>'. Replace '<HTMLlanguage>' with two letters like 'fr' for french. Default is 'en' for english    \n- '\"-s<spaces>\"'. Replace '<spaces>' with the amount of spaces you want indented in files. Example: '\"-s    \"' for four spaces.    \n- '-nocss' to not make a css file.    \n- '-nocsscontent' to exclude a simple css template.    \n- '-nojs' to not make a js file.    \n- '-noopen' to not open project in editor.    \n\nExample with all arguments: 'newjs cool-project -lfr \"-s    \" -nocss -nocsscontent -nojs -noopen'");
+                    fs.Write(bytes, 0, bytes.Length);
                     Console.WriteLine($"Created '{help}'");
                     Console.WriteLine($"Read for help on usage\n");
                 }
@@ -169,7 +169,7 @@ namespace newjs
                 
                 // Opening
                 if (openInEditor) {
-                    var txtEditor = File.ReadAllText(textEditor);
+                    var txtEditor = File.ReadAllText(editorFile);
                     try
                     {
                         // Notepad gets only the page path. Any other editor gets the project
