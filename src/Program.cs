@@ -14,8 +14,7 @@ namespace newjs
         /// exists as a file or folder in the current directory, where the project folder will be
         /// created. An empty name is rejected too.
         /// </summary>
-        static bool IsLegalFileName(string path) {
-            string name = path;
+        static bool IsLegalFileName(string name) {
             char[] illegals = "<>:\"/\\|?*".ToCharArray();
             for (int i = 0; i < illegals.Length; i++) {
                 if (name.Contains(illegals[i])) return false;
@@ -163,7 +162,7 @@ namespace newjs
                     }
                 }
                 if (includeJs) {
-                    var whatever = File.Create($"{title}/script.js");
+                    File.Create($"{title}/script.js");
                 }
                 Console.WriteLine($"Created {title}, containing index.html{(includeCss ? ", style.css" : "")}{(includeJs ? ", script.js" : "")}");
                 
